@@ -1,0 +1,3 @@
+public class DoorDoubleBehaviour : InputDoorBehaviour {
+    public DoorDoubleBehaviour() :base(PropPrototypeId.DoorDouble) { }
+}

@@ -1,0 +1,3 @@
+public class DoorGarageBehaviour : InputDoorBehaviour {
+    public DoorGarageBehaviour() : base(PropPrototypeId.DoorGarage) { }
+}

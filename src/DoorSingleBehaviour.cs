@@ -1,0 +1,3 @@
+public class DoorSingleBehaviour : InputDoorBehaviour {
+    public DoorSingleBehaviour() : base(PropPrototypeId.DoorSingle) { }
+}

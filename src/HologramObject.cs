@@ -1,0 +1,8 @@
+/*
+ * Declares an empty MonoBehaviour with no fields or behaviour of its own.
+ */
+using UnityEngine;
+
+public class HologramObject : MonoBehaviour
+{
+}

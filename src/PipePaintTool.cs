@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class PipePaintTool : InteractionMode
+{
+    public float interactionRange = 10f;
+
+    public LayerMask pipeLayer;
+
+    public override string GetUIID()
+    {
+        return "paint-mode";
+    }
+
+    public override string GetEnglishName()
+    {
+        return "Paint mode";
+    }
+
+    public override void ModeUpdate()
+    {
+    }
+}

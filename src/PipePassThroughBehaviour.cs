@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class PipePassThroughBehaviour : PropBehaviour {
+    public PipePassThroughBehaviour() : base(PropPrototypeId.PipePassThrough) { }
+    public PropHandle GetHandle() {
+        return propHandle;
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class ResearchNodeUnlockDisintegratorToolBehaviour : PropBehaviour {
+	public ResearchNodeUnlockDisintegratorToolBehaviour() : base(PropPrototypeId.ResearchNodeUnlockDisintegratorTool) { }
+
+	void Update() {
+		const ulong mod = 12; // disable update every few frames, must be at least 1
+		if ((ulong)gameObject.GetInstanceID() % mod != SystemHolder.instance.world.data.currentTick % mod) {
+			return;
+		}
+		
+		updateVisualisation();
+	}
+}

@@ -1,0 +1,3 @@
+public class ResearchNodeUnlockMachineMovingBehaviour : PropBehaviour {
+	public ResearchNodeUnlockMachineMovingBehaviour() : base(PropPrototypeId.ResearchNodeUnlockMachineMoving) { }
+}

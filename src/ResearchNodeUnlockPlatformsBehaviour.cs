@@ -1,0 +1,3 @@
+public class ResearchNodeUnlockPlatformsBehaviour : PropBehaviour {
+	public ResearchNodeUnlockPlatformsBehaviour() : base(PropPrototypeId.ResearchNodeUnlockPlatforms) { }
+}

@@ -1,0 +1,3 @@
+public class SourceFluxBehaviour : PropBehaviour {
+    public SourceFluxBehaviour() : base(PropPrototypeId.SourceFlux) { }
+}

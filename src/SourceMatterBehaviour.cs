@@ -1,0 +1,3 @@
+public class SourceMatterBehaviour : PropBehaviour {
+    public SourceMatterBehaviour() : base(PropPrototypeId.SourceMatter) { }
+}

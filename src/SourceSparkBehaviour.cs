@@ -1,0 +1,3 @@
+public class SourceSparkBehaviour : PropBehaviour {
+    public SourceSparkBehaviour() : base(PropPrototypeId.SourceSpark) { }
+}
