@@ -95,5 +95,9 @@ public class BaseIndicator : MonoBehaviour
 
     virtual protected void SetChildrenState(bool state)
     {
+        foreach (var child in childIndicators)
+        {
+            child.SetState(state);
+        }
     }
 }

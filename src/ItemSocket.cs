@@ -23,7 +23,7 @@ public class ItemSocket : MachinePart, IInteractable, IGetHighlighted
             {
                 return $"Take {name}";
             }
-            if (customInsertText != null)
+            if (customInsertText != "")
             {
                 return $"{customInsertText.Replace("{itemName}", name)}";
             }

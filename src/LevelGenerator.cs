@@ -20,6 +20,11 @@ public class LevelGenerator : MonoBehaviour
 
     const float chunkSize = 90;
 
+    void Start()
+    {
+        PlaceSectors();
+    }
+
     public unsafe void PlaceSectors()
     {
         Debug.Log("LevelGenerator::Start");
@@ -75,6 +80,14 @@ public class LevelGenerator : MonoBehaviour
             allMachinePositions.AddRange(data.machineSpawnPoints);
         }
         SUtil.shuffle(allMachinePositions, rng);
+        for (int i = 0; i < allProps.Count; ++i)
+        {
+            var prop = world.get(world.props.allocate());
+            prop->prototypeId = allProps[i];
+            prop->position = allMachinePositions[i].position;
+            prop->eulerRotation = allMachinePositions[i].eulerRotation;
+            PropLogic.setupProp(world, prop);
+        }
         
         Physics.SyncTransforms();
     }
@@ -113,6 +126,7 @@ public class LevelGenerator : MonoBehaviour
                     start = new Vector3(0, 0, 1) * chunkSize / 2;
                 if (side == "West")
                     start = new Vector3(0, 0, -1) * chunkSize / 2;
+                Instantiate(doorPrefab, chunk.transform.TransformPoint(start), chunk.transform.rotation, transform);
             }
         }
     }

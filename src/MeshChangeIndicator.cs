@@ -19,7 +19,7 @@ public class MeshChangeIndicator : BaseIndicator
     override protected void SetStateOn()
     {
         target.mesh = onMesh;
-        base.SetStateOff();
+        base.SetStateOn();
     }
 
     override protected void SetStateOff()

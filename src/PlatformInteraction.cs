@@ -237,4 +237,66 @@ public class PlatformInteraction : InteractionMode
 
         return null;
     }
+
+    public override unsafe void ModeUpdate()
+    {
+        float scroll = Input.GetAxis("Mouse ScrollWheel");
+        if (scroll != 0)
+        {
+            _currentInteractionRange = System.Math.Clamp(_currentInteractionRange + (scroll > 0 ? interactionRangeStep : -interactionRangeStep), minInteractionRange, maxInteractionRange);
+        }
+
+        var world = SystemHolder.instance.world;
+        var targetPlatformBehaviour = getPlatformUnderCursor();
+        Prop* targetPlatform = targetPlatformBehaviour != null ? targetPlatformBehaviour.tryGetProp() : null;
+        var attachSurfaceAtCursor = Utils.GetAttachSurfaceAtCursor(interactorTransform.position, interactorTransform.forward, currentInteractionRange, LayerMask.GetMask("Default", "Floor"));
+
+        bool targetPlatformIsInvalidConnectionTarget = false;
+        if (targetPlatform != null)
+        {
+            targetPlatformIsInvalidConnectionTarget = startPosition.isInvalid()
+                ? world.tryGet(targetPlatform->data.platform.next) != null
+                : (startPosition.isPlatform && startPosition.u.platform.handle == targetPlatform->getHandleToSelf()) || world.tryGet(targetPlatform->data.platform.previous) != null;
+        }
+
+        var fp = calculateFinalPositions(targetPlatformBehaviour, attachSurfaceAtCursor);
+        bool segmentTooLong = fp.start != Utils.INVALID_VECTOR3 && fp.end != Utils.INVALID_VECTOR3 && Vector3.Distance(fp.start, fp.end) > maxSegmentLength;
+        Prop* startPlatform = startPosition.isPlatform ? startPosition.u.platform.tryGet(world) : null;
+        bool startGrounded = startPlatform != null ? startPlatform->data.platform.grounded : startPosition.grounded;
+        bool tryingToPlaceSecondFloatingPlatform = !startPosition.isInvalid() && !startGrounded && !fp.endIdentifier.isPlatform && !fp.endIdentifier.grounded;
+
+        updateToolLabels(targetPlatform, targetPlatformIsInvalidConnectionTarget, attachSurfaceAtCursor, segmentTooLong, tryingToPlaceSecondFloatingPlatform);
+        updateHolograms(targetPlatformBehaviour, fp.start, fp.end, segmentTooLong || tryingToPlaceSecondFloatingPlatform);
+
+        if (startPosition.isInvalid())
+        {
+            if (Input.GetMouseButtonDown(0))
+            {
+                if (targetPlatform != null && !targetPlatformIsInvalidConnectionTarget)
+                {
+                    startPosition = new PlatformPointNetworkIdentifier(targetPlatform);
+                }
+                else if (fp.start != Utils.INVALID_VECTOR3)
+                {
+                    startPosition = new PlatformPointNetworkIdentifier(fp.start, true);
+                }
+            }
+            else if (Input.GetMouseButtonDown(1) && targetPlatform != null)
+            {
+                SystemHolder.instance.inputActionManager.add(new DeletePropData() { prop = new PropNetworkIdentifier(targetPlatform) });
+            }
+        }
+        else if (Input.GetMouseButtonDown(0))
+        {
+            if (!segmentTooLong && !tryingToPlaceSecondFloatingPlatform && !targetPlatformIsInvalidConnectionTarget && fp.end != Utils.INVALID_VECTOR3)
+            {
+                SystemHolder.instance.inputActionManager.add(new PlacePlatformData() { start = startPosition, end = fp.endIdentifier });
+                startPosition = PlatformPointNetworkIdentifier.INVALID;
+            }
+        }
+        else if (Input.GetMouseButtonDown(1))
+        {
+            startPosition = PlatformPointNetworkIdentifier.INVALID;
+        }
+    }
 }

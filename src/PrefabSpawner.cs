@@ -7,7 +7,7 @@ public class PrefabSpawner : MonoBehaviour {
 
     public void Generate() {
         //need to iterate from back to front or it will destroy the wrong PipeIntersections
-        for (int i = this.transform.childCount - 1; i > 0; --i) {
+        for (int i = this.transform.childCount - 1; i >= 0; --i) {
             Object.Destroy(this.transform.GetChild(i).gameObject);
         }
 

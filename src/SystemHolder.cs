@@ -26,6 +26,7 @@ public class SystemHolder : MonoBehaviour
     public FirstPersonController playerObject;
 
     public NetUid playerId;
+    public string serverAddress;
 
     private void loadDefaultSettings()
     {
@@ -47,12 +48,17 @@ public class SystemHolder : MonoBehaviour
             playerId = new NetUid((string) settings["playerId"]);
         }
         catch { }
+
+        if (settings.TryGetValue("serverAddress", out object address))
+            serverAddress = (string) address;
     }
 
     private void saveSettings()
     {
         var settings = new Dictionary<string, object>();
         settings["playerId"] = playerId.ToString();
+        if (serverAddress != null)
+            settings["serverAddress"] = serverAddress;
 
         System.IO.Directory.CreateDirectory(profileFolder);
         System.IO.File.WriteAllText(settingsFilePath, Json.Format(settings, JsonOptions.None));
@@ -185,13 +191,13 @@ public class SystemHolder : MonoBehaviour
         if (InputFixed.GetKeyDown(KeyCode.J))
         {
             networkManager.Dispose();
-            networkManager = new Client("game-host.example");
+            networkManager = new Client(serverAddress ?? "game-host.example");
         }
 
         if (InputFixed.GetKeyDown(KeyCode.K))
         {
             networkManager.Dispose();
-            networkManager = new Client("203.0.113.10");
+            networkManager = new Client(serverAddress ?? "203.0.113.10");
         }
 
         if (InputFixed.GetKeyDown(KeyCode.L))
