@@ -24,6 +24,11 @@ public class CollectableItemBehavior : PropBehaviour, IInteractable {
         }
     }
 
+    public override unsafe void resetVisualisation() {
+        base.resetVisualisation();
+        givenItem = (InventoryItemPrototypeId)tryGetProp()->data.collectable.givenItem;
+    }
+
     public bool IsInteractable(InteractionMode interactionMode) {
         return true;
     }

@@ -38,6 +38,8 @@ public class JunkObjectBehavior : PropBehaviour, IDisintegrate {
         base.resetVisualisation();
 
         this.meshIndex = tryGetProp()->data.junk.meshIndex;
+        this.givenItem = (InventoryItemPrototypeId)tryGetProp()->data.junk.givenItem;
+        this.neededItem = (InventoryItemPrototypeId)tryGetProp()->data.junk.neededItem;
         this.GetComponent<MeshFilter>().mesh = meshes[this.meshIndex];
     }
 }
