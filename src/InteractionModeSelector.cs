@@ -91,6 +91,9 @@ public class InteractionModeSelector : MonoBehaviour
             }
             activeModes.Remove(mode);
             setupUi(newSelectedModeIndex);
+            mode.DeactivateMode();
+            currentModeIndex = -1;
+            SkipToMode(newSelectedModeIndex);
         }
         else
         {

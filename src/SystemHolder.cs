@@ -26,7 +26,7 @@ public class SystemHolder : MonoBehaviour
     public FirstPersonController playerObject;
 
     public NetUid playerId;
-    public string serverAddress;
+    private string serverAddress;
 
     private void loadDefaultSettings()
     {

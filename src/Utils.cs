@@ -9,14 +9,13 @@ public static class Utils
         public bool valid;
         public Vector3 position;
         public Vector3 normal;
-        public Collider collider;
     }
 
     public static PlacementInfo GetAttachSurfaceAtCursor(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
     {
         if (!Physics.Raycast(new Ray(origin, direction), out RaycastHit hit, maxDistance, layerMask))
             return new PlacementInfo();
-        return new PlacementInfo { valid = true, position = hit.point, normal = hit.normal, collider = hit.collider };
+        return new PlacementInfo { valid = true, position = hit.point, normal = hit.normal };
     }
 
     // Euler angles of a rotation that turns the object's up onto the normal.

@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad }
+    public enum Ease { Linear }
 
     public delegate void TweenCallback();
 

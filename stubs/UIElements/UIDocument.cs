@@ -5,11 +5,11 @@ namespace UnityEngine.UIElements
 {
     public class VisualTreeAsset : Object
     {
-        public string text;
+        string text;
 
         public static VisualTreeAsset FromFile(string path) => new VisualTreeAsset { text = System.IO.File.ReadAllText(path) };
 
-        public void CloneTree(VisualElement target)
+        internal void CloneTree(VisualElement target)
         {
             foreach (var e in XDocument.Parse(text).Root.Elements()) target.Add(build(e));
         }

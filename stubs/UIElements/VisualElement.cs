@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine.UIElements
 {
-    public enum DisplayStyle { Flex, None }
-
     public struct StyleBackground
     {
         public Sprite sprite;
@@ -14,13 +12,11 @@ namespace UnityEngine.UIElements
     public interface IStyle
     {
         StyleBackground backgroundImage { get; set; }
-        DisplayStyle display { get; set; }
     }
 
     class InlineStyle : IStyle
     {
         public StyleBackground backgroundImage { get; set; }
-        public DisplayStyle display { get; set; }
     }
 
     public class VisualElement
@@ -29,9 +25,8 @@ namespace UnityEngine.UIElements
         public readonly IStyle style = new InlineStyle();
         readonly List<VisualElement> kids = new List<VisualElement>();
         readonly List<string> classes = new List<string>();
+        VisualElement parent;
 
-        public VisualElement parent { get; private set; }
-        public IEnumerable<VisualElement> children => kids;
         public int childCount => kids.Count;
         public VisualElement this[int i] => kids[i];
 
@@ -55,11 +50,10 @@ namespace UnityEngine.UIElements
 
         public void AddToClassList(string c) { if (!classes.Contains(c)) classes.Add(c); }
         public void RemoveFromClassList(string c) => classes.Remove(c);
-        public bool ClassListContains(string c) => classes.Contains(c);
         public IEnumerable<string> GetClasses() => classes;
 
         // Depth-first over descendants; a null name matches the first element of type T.
-        public T Q<T>(string name = null) where T : VisualElement
+        public T Q<T>(string name) where T : VisualElement
         {
             foreach (var k in kids)
             {
@@ -69,8 +63,6 @@ namespace UnityEngine.UIElements
             }
             return null;
         }
-
-        public VisualElement Q(string name = null) => Q<VisualElement>(name);
     }
 
     public class Label : VisualElement

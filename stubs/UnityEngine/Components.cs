@@ -20,11 +20,8 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Shader shader;
-        public Color color = Color.white;
-
-        public Material(Shader shader) { this.shader = shader; name = shader?.name; }
-        public Material(Material source) { shader = source.shader; color = source.color; name = source.name; }
+        public Material(Shader shader) { name = shader?.name; }
+        public Material(Material source) { name = source.name; }
     }
 
     public class MaterialPropertyBlock
@@ -42,7 +39,6 @@ namespace UnityEngine
         Dictionary<int, MaterialPropertyBlock> blocks;
 
         public Material material { get => mats[0]; set => mats[0] = value; }
-        public Material sharedMaterial { get => mats[0]; set => mats[0] = value; }
         // a copy, as Unity's
         public Material[] materials { get => (Material[])mats.Clone(); set => mats = (Material[])value.Clone(); }
 
@@ -74,7 +70,6 @@ namespace UnityEngine
         Dictionary<string, object> parameters;
         public void SetFloat(string name, float value) => (parameters ??= new Dictionary<string, object>())[name] = value;
         public void SetBool(string name, bool value) => (parameters ??= new Dictionary<string, object>())[name] = value;
-        public bool GetBool(string name) => parameters?.GetValueOrDefault(name) is true;
     }
 
     public class ParticleSystem : Component
@@ -108,15 +103,13 @@ namespace UnityEngine
         public struct MinMaxGradient
         {
             public Color color;
-            public MinMaxGradient(Color color) { this.color = color; }
-            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
+            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient { color = color };
         }
 
         public struct MinMaxCurve
         {
             public float constant;
-            public MinMaxCurve(float constant) { this.constant = constant; }
-            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
+            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve { constant = constant };
         }
     }
 

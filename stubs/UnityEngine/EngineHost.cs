@@ -165,7 +165,7 @@ namespace UnityEngine
         public static float deltaTime => fixedDeltaTime;
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Assert, Exception }
 
     public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
@@ -194,14 +194,12 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine(message);
         public static void LogError(object message) => Application.log(message?.ToString(), Environment.StackTrace, LogType.Error);
         public static void LogException(Exception exception) => Application.log(exception.GetType().Name + ": " + exception.Message, exception.StackTrace, LogType.Exception);
-        public static void Assert(bool condition) => Assert(condition, "Assertion failed");
 
-        public static void Assert(bool condition, object message)
+        public static void Assert(bool condition)
         {
-            if (!condition) Application.log(message?.ToString(), Environment.StackTrace, LogType.Assert);
+            if (!condition) Application.log("Assertion failed", Environment.StackTrace, LogType.Assert);
         }
     }
 
@@ -209,12 +207,10 @@ namespace UnityEngine
     {
         internal static readonly Dictionary<string, Object> items = new Dictionary<string, Object>();
 
-        public static Object Load(string path) => items.GetValueOrDefault(path);
-
         // a registered GameObject (or component) answers for its components
         public static T Load<T>(string path) where T : Object
         {
-            var o = Load(path);
+            var o = items.GetValueOrDefault(path);
             var g = o as GameObject ?? (o as Component)?.gameObject;
             return o as T ?? g as T ?? g?.GetComponent<T>();
         }

@@ -5,12 +5,9 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
         Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
         A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        LeftShift = 304, LeftControl = 306, LeftAlt = 308,
-        Mouse0 = 323, Mouse1, Mouse2,
+        Mouse0 = 323, Mouse1,
     }
 
     public static class Input
@@ -24,9 +21,7 @@ namespace UnityEngine
         public static void SetAxis(string axisName, float value) => axes[axisName] = value;
 
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
-        public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static bool GetMouseButtonDown(int button) => keys.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButton(int button) => GetMouseButtonDown(button);
         public static float GetAxis(string axisName) => axes.GetValueOrDefault(axisName);
 
         internal static void endFrame() => keys.Clear();

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine's math types: vectors, quaternions, Mathf, Random, Color, Gradient, Ray, Bounds.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -34,7 +33,6 @@ namespace UnityEngine
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
         public override bool Equals(object o) => o is Vector3 v && x == v.x && y == v.y && z == v.z;
         public override int GetHashCode() => HashCode.Combine(x, y, z);
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
 
         public float sqrMagnitude => x * x + y * y + z * z;
         public float magnitude => MathF.Sqrt(sqrMagnitude);
@@ -42,9 +40,7 @@ namespace UnityEngine
         public void Normalize() => this = normalized;
 
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-        public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
         public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(MathF.Min(a.x, b.x), MathF.Min(a.y, b.y), MathF.Min(a.z, b.z));
         public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(MathF.Max(a.x, b.x), MathF.Max(a.y, b.y), MathF.Max(a.z, b.z));
@@ -80,7 +76,7 @@ namespace UnityEngine
 
         public static Quaternion AngleAxis(float angle, Vector3 axis)
         {
-            float h = angle * Mathf.Deg2Rad / 2;
+            float h = angle * (MathF.PI / 180) / 2;
             var a = axis.normalized * MathF.Sin(h);
             return new Quaternion(a.x, a.y, a.z, MathF.Cos(h));
         }
@@ -143,21 +139,16 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float Infinity = float.PositiveInfinity, Deg2Rad = MathF.PI / 180, Rad2Deg = 180 / MathF.PI;
+        public const float Rad2Deg = 180 / MathF.PI;
         public static float Abs(float f) => MathF.Abs(f);
-        public static float Min(float a, float b) => MathF.Min(a, b);
-        public static float Max(float a, float b) => MathF.Max(a, b);
-        public static float Sqrt(float f) => MathF.Sqrt(f);
         public static float Atan2(float y, float x) => MathF.Atan2(y, x);
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-        public static float Clamp01(float v) => Clamp(v, 0, 1);
-        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static bool Approximately(float a, float b) => MathF.Abs(b - a) < MathF.Max(1E-06f * MathF.Max(MathF.Abs(a), MathF.Abs(b)), 1.1E-44f);
-        public static float Repeat(float t, float length) => Clamp(t - MathF.Floor(t / length) * length, 0, length);
+        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp(t, 0, 1);
 
         public static float DeltaAngle(float current, float target)
         {
-            float d = Repeat(target - current, 360);
+            float d = target - current;
+            d = Clamp(d - MathF.Floor(d / 360) * 360, 0, 360);
             return d > 180 ? d - 360 : d;
         }
     }
@@ -177,51 +168,26 @@ namespace UnityEngine
         public static Color red => new Color(1, 0, 0);
         public static Color white => new Color(1, 1, 1);
 
-        public static Color Lerp(Color x, Color y, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
-        }
-
         public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);
         public static implicit operator Color(Vector4 v) => new Color(v.x, v.y, v.z, v.w);
     }
 
-    public struct GradientColorKey
-    {
-        public Color color;
-        public float time;
-        public GradientColorKey(Color color, float time) { this.color = color; this.time = time; }
-    }
-
-    // colour keys only, blended linearly (alpha comes from the colours)
+    // nothing sets colour keys, so every gradient is Unity's default one: white throughout
     public class Gradient
     {
-        public GradientColorKey[] colorKeys = { new GradientColorKey(Color.white, 0), new GradientColorKey(Color.white, 1) };
-
-        public Color Evaluate(float time)
-        {
-            var k = colorKeys;
-            if (time <= k[0].time) return k[0].color;
-            for (int i = 1; i < k.Length; ++i)
-                if (time <= k[i].time)
-                    return Color.Lerp(k[i - 1].color, k[i].color, (time - k[i - 1].time) / (k[i].time - k[i - 1].time));
-            return k[^1].color;
-        }
+        public Color Evaluate(float time) => Color.white;
     }
 
     public struct Ray
     {
         public Vector3 origin, direction;
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 
     public struct Bounds
     {
         public Vector3 center, extents;
         public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-        public Vector3 size => extents * 2;
         public Vector3 min => center - extents;
         public Vector3 max => center + extents;
     }

@@ -11,12 +11,10 @@ namespace UnityEngine
     {
         static int nextId;
         int id = ++nextId;
-        string _name;
         internal bool destroyed;
 
-        public virtual string name { get => _name; set => _name = value; }
+        public virtual string name { get; set; }
         public int GetInstanceID() => id;
-        public override string ToString() => name + " (" + GetType().FullName + ")";
         public override bool Equals(object o) => o is Object x && x == this;
         public override int GetHashCode() => id;
 
@@ -37,11 +35,8 @@ namespace UnityEngine
             if (obj) EngineHost.doomed.Add(obj);
         }
 
-        public static T Instantiate<T>(T original) where T : Object => clone(original, null, false, null, default);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => clone(original, parent, false, null, default);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => clone(original, parent, worldPositionStays, null, default);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => clone(original, null, false, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => clone(original, parent, false, position, rotation);
+        public static T Instantiate<T>(T original, Transform parent = null, bool worldPositionStays = false) where T : Object => clone(original, parent, worldPositionStays, null, default);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent = null) where T : Object => clone(original, parent, false, position, rotation);
 
         static T clone<T>(T original, Transform parent, bool stays, Vector3? pos, Quaternion rot) where T : Object
         {
@@ -171,7 +166,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                if (GetComponent(r.type) == null) AddComponent(r.type);
+                if (comps.FirstOrDefault(r.type.IsInstanceOfType) == null) AddComponent(r.type);
             var c = (Component)Activator.CreateInstance(type);
             c.go = this;
             comps.Add(c);
@@ -196,17 +191,7 @@ namespace UnityEngine
             inactive || active ? comps.Concat(t.ch.SelectMany(c => c.gameObject.tree(inactive))) : Enumerable.Empty<Component>();
 
         public T GetComponent<T>() => comps.OfType<T>().FirstOrDefault();
-        public Component GetComponent(Type type) => comps.FirstOrDefault(type.IsInstanceOfType);
-        public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => tree(includeInactive).OfType<T>().FirstOrDefault();
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => tree(includeInactive).OfType<T>().ToArray();
-
-        public T GetComponentInParent<T>()
-        {
-            for (var x = t; x != null; x = x.p)
-                if (x.gameObject.GetComponent<T>() is T r) return r;
-            return default;
-        }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => tree(includeInactive).OfType<T>().ToArray();
     }
 
     public class Component : Object
@@ -219,11 +204,14 @@ namespace UnityEngine
         public override string name { get => go.name; set => go.name = value; }
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
+
+        public T GetComponentInParent<T>()
+        {
+            for (var x = transform; x != null; x = x.p)
+                if (x.GetComponent<T>() is T r) return r;
+            return default;
+        }
     }
 
     public class Behaviour : Component

@@ -8,13 +8,12 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true;
-        public virtual Bounds bounds => default;
     }
 
     public class BoxCollider : Collider
     {
         public Vector3 center, size = Vector3.one;
-        public override Bounds bounds => Physics.around(size * 0.5f, v => transform.TransformPoint(center + v));
+        public Bounds bounds => Physics.around(size * 0.5f, v => transform.TransformPoint(center + v));
     }
 
     public struct RaycastHit
@@ -81,21 +80,18 @@ namespace UnityEngine
             return hits;
         }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = -1) =>
-            Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = -1)
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask = -1)
         {
-            var hits = cast(origin, direction, 0, maxDistance, layerMask, false);
+            var hits = cast(ray.origin, ray.direction, 0, maxDistance, layerMask, false);
             hitInfo = hits.FirstOrDefault();
             return hits.Count > 0;
         }
 
         // as a ray against the boxes grown by the radius; boxes the sphere starts in are hit at distance 0, as Unity's
-        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = -1) =>
+        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance, int layerMask) =>
             cast(origin, direction, radius, maxDistance, layerMask, true).ToArray();
 
-        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask = -1)
+        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask)
         {
             var q = around(halfExtents, v => center + orientation * v);
             return boxes(layerMask).Where(b =>
@@ -126,8 +122,6 @@ namespace UnityEngine
                 layers[layerName] = l = layers.Count;
             return l;
         }
-
-        public static string LayerToName(int layer) => layers.FirstOrDefault(kv => kv.Value == layer).Key ?? "";
 
         public static int GetMask(params string[] layerNames) => layerNames.Aggregate(0, (m, n) => m | 1 << NameToLayer(n));
     }

@@ -59,7 +59,6 @@ namespace UnityEngine
 
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         internal void set(Vector3 pos, Quaternion rot)
         {
@@ -82,7 +81,6 @@ namespace UnityEngine
 
         public void Rotate(Vector3 eulers) => lr = lr * Quaternion.Euler(eulers);
         public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position);
-        public void LookAt(Transform target) => LookAt(target.position);
 
         public void SetParent(Transform parent) => SetParent(parent, true);
 
