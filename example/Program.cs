@@ -6,7 +6,7 @@ using System.Threading;
 using UnityEngine;
 using UnityEngine.UIElements;
 
-// Reads the commands of DESIGN section 9 and plays the engine's part: frames, input, what the screen shows.
+// Stand-in for the engine host: reads the commands listed in README.md and plays the engine's part: frames, input, what the screen shows.
 public static class ExampleHost
 {
     static string F(float v) => v.ToString("0.00;-0.00;0.00", CultureInfo.InvariantCulture);

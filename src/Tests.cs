@@ -8,7 +8,7 @@ using P = PropPrototypeId;
 // The game's own checks of its world rules: `-- run_tests [NAME...]`.
 public static unsafe class Tests
 {
-    static Prop* make(World w, P id)
+    public static Prop* make(World w, P id)
     {
         Prop* p = w.get(w.props.allocate());
         p->prototypeId = id;
@@ -16,7 +16,7 @@ public static unsafe class Tests
         return p;
     }
 
-    static ConnectionPoint* pt(World w, Prop* p, int n, int i = 0) => w.get(w.get(p->getNode(n))->getConnectionPoint(i));
+    public static ConnectionPoint* pt(World w, Prop* p, int n, int i = 0) => w.get(w.get(p->getNode(n))->getConnectionPoint(i));
     static bool sat(World w, Prop* p) => w.get(p->getNode(0))->satisfied;
     static void connect(ConnectionPoint* a, ConnectionPoint* b) => (a->connectedTo, b->connectedTo) = (b->getHandleToSelf(), a->getHandleToSelf());
 

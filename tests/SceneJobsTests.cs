@@ -32,7 +32,7 @@ public class SceneJobsTests
     }
 
     [Fact]
-    public void Multiplayer()
+    public async Task Multiplayer()
     {
         string p = Directory.CreateTempSubdirectory().FullName;
         Directory.CreateDirectory(p + "/PipeGame");
@@ -42,7 +42,7 @@ public class SceneJobsTests
         string c = Game.Run("run_game", "frames 60; key J; frames 60; aim 3 0.5 -4; frames 1; click 0; frames 60; ui; scene", p).output;
         Assert.Contains("item-name: Green Slate", c);
         Assert.Contains("OtherPlayer(Clone) (0.00, 1.00, 0.00)", c);
-        Assert.Contains("LiveList/OtherPlayer(Clone)", host.Result.output);
+        Assert.Contains("LiveList/OtherPlayer(Clone)", (await host).output);
     }
 
     [Fact]

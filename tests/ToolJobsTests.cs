@@ -130,14 +130,6 @@ public unsafe class ToolJobsTests
         SystemInit.init();
         return new World();
     }
-    static Prop* Make(World w, P id)
-    {
-        Prop* p = w.get(w.props.allocate());
-        p->prototypeId = id;
-        PropLogic.setupProp(w, p);
-        return p;
-    }
-    static ConnectionPoint* Cp(World w, Prop* p, int n, int i = 0) => w.get(w.get(p->getNode(n))->getConnectionPoint(i));
     static void Do<T>(World w, T d) where T : unmanaged
     {
         var m = new InputActionManager();
@@ -152,18 +144,18 @@ public unsafe class ToolJobsTests
     public void RefusedActionsChangeNothing()
     {
         var w = W();
-        Prop* r = Make(w, P.ResearchNodeUnlockPipes), j = Make(w, P.JunkObject), s = Make(w, P.SourceFlux), m = Make(w, P.Reducer);
+        Prop* r = Tests.make(w, P.ResearchNodeUnlockPipes), j = Tests.make(w, P.JunkObject), s = Tests.make(w, P.SourceFlux), m = Tests.make(w, P.Reducer);
         j->data.junk.neededItem = (byte) I.Scrap;
-        Link(w, Cp(w, s, 0), Cp(w, m, 0));
+        Link(w, Tests.pt(w, s, 0), Tests.pt(w, m, 0));
         Plat(w, At(0), At(1));
         Prop* a = w.props.slabs.get(4), b = w.props.slabs.get(5);
         byte[] saved = w.save();
         Do(w, new SetPropUpgradeSlotData { prop = new(r), upgraded = true });
         Do(w, new SetPropUpgradeSlotData { prop = new(r) });
         Do(w, new DisintegrateData { prop = new(j) });
-        Link(w, Cp(w, m, 1), Cp(w, s, 0));
-        Link(w, Cp(w, m, 1), Cp(w, m, 1));
-        Do(w, new PlaceIntermediatePipeSphereData { from = new(Cp(w, s, 0)) });
+        Link(w, Tests.pt(w, m, 1), Tests.pt(w, s, 0));
+        Link(w, Tests.pt(w, m, 1), Tests.pt(w, m, 1));
+        Do(w, new PlaceIntermediatePipeSphereData { from = new(Tests.pt(w, s, 0)) });
         Plat(w, new(a), At(2));
         Plat(w, At(2), new(b));
         Assert.Equal(saved, w.save());
@@ -182,14 +174,14 @@ public unsafe class ToolJobsTests
         Plat(w, At(0), At(1));
         Prop* a = w.props.slabs.get(0), b = w.props.slabs.get(1);
         Plat(w, new(b), At(2));
-        Prop* c = w.props.slabs.get(2), s = Make(w, P.SourceFlux), m = Make(w, P.Reducer);
-        Link(w, Cp(w, s, 0), Cp(w, m, 0));
+        Prop* c = w.props.slabs.get(2), s = Tests.make(w, P.SourceFlux), m = Tests.make(w, P.Reducer);
+        Link(w, Tests.pt(w, s, 0), Tests.pt(w, m, 0));
         PropHandle ph = m->getHandleToSelf();
         NodeHandle nh = m->getNode(0);
-        ConnectionPointHandle ch = Cp(w, m, 0)->getHandleToSelf();
+        ConnectionPointHandle ch = Tests.pt(w, m, 0)->getHandleToSelf();
         Do(w, new DeletePropData { prop = new(b) });
         Do(w, new DeletePropData { prop = new(m) });
-        Assert.Equal((default, default, default), (a->data.platform.next, c->data.platform.previous, Cp(w, s, 0)->connectedTo));
+        Assert.Equal((default, default, default), (a->data.platform.next, c->data.platform.previous, Tests.pt(w, s, 0)->connectedTo));
         byte[] saved = w.save();
         Plat(w, new(a), new(a));
         Assert.Equal(saved, w.save());
@@ -197,34 +189,34 @@ public unsafe class ToolJobsTests
         Assert.Equal(c->getHandleToSelf(), a->data.platform.next);
 
         // the new prop takes the freed slots; the old handles stay dead
-        Prop* n = Make(w, P.Reducer);
+        Prop* n = Tests.make(w, P.Reducer);
         Assert.Equal(ph.index, n->slabHeader.index);
         Assert.True(w.tryGet(ph) == null && w.tryGet(nh) == null && w.tryGet(ch) == null);
         Do(w, new DeletePropData { prop = new() { handle = ph } });
-        Link(w, Cp(w, s, 0), Cp(w, n, 0));
-        Assert.Equal(Cp(w, n, 0)->getHandleToSelf(), Cp(w, s, 0)->connectedTo);
+        Link(w, Tests.pt(w, s, 0), Tests.pt(w, n, 0));
+        Assert.Equal(Tests.pt(w, n, 0)->getHandleToSelf(), Tests.pt(w, s, 0)->connectedTo);
     }
 
     [Fact]
     public void FluidRules()
     {
         var w = W();
-        Prop* f = Make(w, P.SourceFlux), x = Make(w, P.SourceMatter), r = Make(w, P.Reducer), pm = Make(w, P.PipeMaker);
-        Link(w, Cp(w, x, 0), Cp(w, r, 0));
-        Link(w, Cp(w, f, 0), Cp(w, r, 1));
+        Prop* f = Tests.make(w, P.SourceFlux), x = Tests.make(w, P.SourceMatter), r = Tests.make(w, P.Reducer), pm = Tests.make(w, P.PipeMaker);
+        Link(w, Tests.pt(w, x, 0), Tests.pt(w, r, 0));
+        Link(w, Tests.pt(w, f, 0), Tests.pt(w, r, 1));
         for (int i = 0; i < 90; ++i)
             w.update();
         Assert.False(w.get(r->getNode(0))->satisfied);
-        Assert.Equal(F.None, Cp(w, r, 1)->currentItemType);
+        Assert.Equal(F.None, Tests.pt(w, r, 1)->currentItemType);
         Assert.Equal(0, pm->data.itemMaker.storedCount);
 
         // flux enters a sphere by its last point and leaves by the others, to a Reducer
-        Prop* f2 = Make(w, P.SourceFlux), sp = Make(w, P.IntermediatePipeSphere), r2 = Make(w, P.Reducer);
-        Link(w, Cp(w, f2, 0), Cp(w, sp, 0, 3));
-        Link(w, Cp(w, sp, 0, 1), Cp(w, r2, 0));
+        Prop* f2 = Tests.make(w, P.SourceFlux), sp = Tests.make(w, P.IntermediatePipeSphere), r2 = Tests.make(w, P.Reducer);
+        Link(w, Tests.pt(w, f2, 0), Tests.pt(w, sp, 0, 3));
+        Link(w, Tests.pt(w, sp, 0, 1), Tests.pt(w, r2, 0));
         w.update();
-        Assert.Equal(F.Essence, Cp(w, r2, 1)->currentItemType);
-        Assert.Equal(F.Flux, Cp(w, sp, 0, 0)->currentItemType);
-        Assert.Equal(F.Flux, Cp(w, sp, 0, 2)->currentItemType);
+        Assert.Equal(F.Essence, Tests.pt(w, r2, 1)->currentItemType);
+        Assert.Equal(F.Flux, Tests.pt(w, sp, 0, 0)->currentItemType);
+        Assert.Equal(F.Flux, Tests.pt(w, sp, 0, 2)->currentItemType);
     }
 }
