@@ -19,10 +19,16 @@ public class FakePipeBody : MonoBehaviour
         pipeMesh.SetActive(valid);
         if (!valid)
             return;
-        pipeMesh.transform.position = (fromPos + toPos) * 0.5f;
-        pipeMesh.transform.LookAt(toPos);
-        Vector3 scale = pipeMesh.transform.localScale;
-        scale.z = Vector3.Distance(fromPos, toPos);
-        pipeMesh.transform.localScale = scale;
+        stretch(pipeMesh.transform, fromPos, toPos);
+    }
+
+    // a pipe piece from one point to another
+    public static void stretch(Transform t, Vector3 from, Vector3 to)
+    {
+        t.position = (from + to) * 0.5f;
+        t.LookAt(to);
+        Vector3 scale = t.localScale;
+        scale.z = Vector3.Distance(from, to);
+        t.localScale = scale;
     }
 }

@@ -34,11 +34,7 @@ public class PipeSyncer
                 continue;
             // new, or an end has moved: (re)stretch it
             GameObject pipe = old.pipe ? old.pipe : Object.Instantiate(Resources.Load<GameObject>("Pipe"), SystemHolder.instance.liveListObject.transform);
-            pipe.transform.position = (from + to) * 0.5f;
-            pipe.transform.LookAt(to);
-            Vector3 scale = pipe.transform.localScale;
-            scale.z = Vector3.Distance(from, to);
-            pipe.transform.localScale = scale;
+            FakePipeBody.stretch(pipe.transform, from, to);
             pipes[key] = (pipe, from, to);
             a.PipeBodyFinalized(b);
             b.PipeBodyFinalized(a);

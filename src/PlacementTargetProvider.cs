@@ -5,7 +5,7 @@ using UnityEngine;
 public class PlacementTargetProvider : MonoBehaviour
 {
     [Flags]
-    public enum PlacementTypes { None = 0, Pipes = 1, Props = 2 }
+    public enum PlacementTypes { None = 0, Pipes = 1 }
 
     public PlacementTypes placementTypes = PlacementTypes.Pipes;
 
