@@ -8,7 +8,7 @@ using UnityEngine;
 // Builds the prefabs the project's assets would hold (placeholder art) under EngineHost.PrefabRoot and registers them.
 public static class ExamplePrefabs
 {
-    public static readonly Material material = new Material(Shader.Find("Standard"));
+    public static readonly Material material = new Material();
     public static Dictionary<PropPrototypeId, PropBehaviour> props = new Dictionary<PropPrototypeId, PropBehaviour>();
 
     public static GameObject Make(string name, Transform parent, Vector3 localPosition = default, string layer = null)
@@ -109,8 +109,8 @@ public static class ExamplePrefabs
         var holo = Make("PlatformHologram", root).AddComponent<PlatformHologram>();
         Mesh(holo.landing = Make("Landing", holo.transform));
         Mesh(holo.strip = Make("Strip", holo.transform));
-        holo.goodMaterial = new Material(material);
-        holo.errorMaterial = new Material(material);
+        holo.goodMaterial = new Material();
+        holo.errorMaterial = new Material();
         EngineHost.RegisterResource("PlatformHologram", holo);
     }
 

@@ -49,7 +49,7 @@ public static class ExampleHost
                     Input.PressKey(Enum.Parse<KeyCode>(a[1]));
                     break;
                 case "click":
-                    Input.PressMouseButton(int.Parse(a[1]));
+                    Input.PressKey(KeyCode.Mouse0 + int.Parse(a[1]));
                     break;
                 case "axis":
                     string name = string.Join(' ', a[1..^1]);
@@ -63,7 +63,7 @@ public static class ExampleHost
                     Transform player = SystemHolder.instance.playerObject.transform, cam = SystemHolder.instance.playerObject.cameraTransform;
                     Vector3 d = new Vector3(Arg(1), Arg(2), Arg(3)) - cam.position;
                     float yaw = Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg;
-                    float pitch = -Mathf.Atan2(d.y, new Vector2(d.x, d.z).magnitude) * Mathf.Rad2Deg;
+                    float pitch = -Mathf.Atan2(d.y, new Vector3(d.x, 0, d.z).magnitude) * Mathf.Rad2Deg;
                     Input.SetAxis("Mouse X", Mathf.DeltaAngle(player.eulerAngles.y, yaw));
                     Input.SetAxis("Mouse Y", -Mathf.DeltaAngle(cam.localEulerAngles.x, pitch));
                     aimed = true;

@@ -39,8 +39,8 @@ public static class ExampleScene
         var holo = Make("PipeHologram", EngineHost.PrefabRoot.transform).AddComponent<FakePipeBody>();
         Mesh(holo.pipeMesh = Make("Mesh", holo.transform));
         pipe.pipeHologramPrefab = holo.gameObject;
-        pipe.goodPlacement = new Material(material);
-        pipe.badPlacement = new Material(material);
+        pipe.goodPlacement = new Material();
+        pipe.badPlacement = new Material();
         pipe.layersToCheck = LayerMask.GetMask("Default", "Floor");
         pipe.pipeEndLayer = LayerMask.GetMask("PipeEnd");
         pipe.pipesCannotIntersectWith = LayerMask.GetMask("Pipe", "Default");

@@ -62,7 +62,7 @@ namespace DG.Tweening
         {
             void Update()
             {
-                foreach (var t in live.ToArray()) if (t.active) t.tick(Time.deltaTime);
+                foreach (var t in live.ToArray()) t.tick(Time.deltaTime);
             }
         }
 
@@ -94,7 +94,7 @@ namespace DG.Tweening
         public static Sequence AppendCallback(this Sequence s, TweenCallback callback) { s.callbacks.Add(callback); return s; }
         public static void PlayForward(this Tween t) { t.backwards = false; t.playing = t.active; }
         public static void PlayBackwards(this Tween t) { t.backwards = true; t.playing = t.active; }
-        public static bool IsPlaying(this Tween t) => t.active && t.playing;
+        public static bool IsPlaying(this Tween t) => t.playing;
         public static void Kill(this Tween t) { t.active = t.playing = false; DOTween.remove(t); }
     }
 }

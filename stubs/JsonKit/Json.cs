@@ -12,7 +12,7 @@ namespace Topten.JsonKit
         public static T Parse<T>(string json, JsonOptions options)
         {
             using var doc = JsonDocument.Parse(json);
-            return plain(doc.RootElement) is T t ? t : doc.RootElement.Deserialize<T>();
+            return (T)plain(doc.RootElement);
         }
 
         public static string Format(object o, JsonOptions options) =>

@@ -13,16 +13,7 @@ namespace UnityEngine
     public class Sprite : Object { }
     public class GraphicsBuffer { }
 
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
-    }
-
-    public class Material : Object
-    {
-        public Material(Shader shader) { name = shader?.name; }
-        public Material(Material source) { name = source.name; }
-    }
+    public class Material : Object { }
 
     public class MaterialPropertyBlock
     {

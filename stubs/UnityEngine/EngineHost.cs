@@ -54,25 +54,21 @@ namespace UnityEngine
         internal static void wake(IEnumerable<Component> components)
         {
             if (!started) return;
-            var l = components.ToList();
-            foreach (var c in l) sync(c, false);
-            foreach (var c in l) sync(c, true);
-        }
-
-        static void sync(Component c, bool enable)
-        {
-            if (c.destroyed) return;
-            if (!c.awoken && c.gameObject.activeInHierarchy)
+            var l = components.Where(c => !c.destroyed).ToList();
+            foreach (var c in l)
+                if (!c.awoken && c.gameObject.activeInHierarchy)
+                {
+                    c.awoken = true;
+                    send(c, M.Awake);
+                }
+            foreach (var c in l)
             {
-                c.awoken = true;
-                send(c, M.Awake);
-            }
-            if (!enable) return;
-            bool on = !c.destroyed && c.gameObject.activeInHierarchy && (c is not Behaviour b || b.enabled);
-            if (on != c.enabledCalled)
-            {
-                c.enabledCalled = on;
-                send(c, on ? M.OnEnable : M.OnDisable);
+                bool on = c.gameObject.activeInHierarchy && (c is not Behaviour b || b.enabled);
+                if (on != c.enabledCalled)
+                {
+                    c.enabledCalled = on;
+                    send(c, on ? M.OnEnable : M.OnDisable);
+                }
             }
         }
 
@@ -96,7 +92,7 @@ namespace UnityEngine
                 }
             foreach (var m in new[] { M.FixedUpdate, M.Update, M.LateUpdate })
                 foreach (var b in live)
-                    if (b.enabledCalled && b.started && !b.destroyed)
+                    if (b.enabledCalled && b.started)
                         send(b, m);
             flush();
             Input.endFrame();
@@ -196,11 +192,6 @@ namespace UnityEngine
         public static void Log(object message) => Console.WriteLine(message);
         public static void LogError(object message) => Application.log(message?.ToString(), Environment.StackTrace, LogType.Error);
         public static void LogException(Exception exception) => Application.log(exception.GetType().Name + ": " + exception.Message, exception.StackTrace, LogType.Exception);
-
-        public static void Assert(bool condition)
-        {
-            if (!condition) Application.log("Assertion failed", Environment.StackTrace, LogType.Assert);
-        }
     }
 
     public static class Resources

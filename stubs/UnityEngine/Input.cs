@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input: key, mouse-button and axis state that the host sets (PressKey, PressMouseButton, SetAxis).
+// Stand-in for UnityEngine.Input: key, mouse-button and axis state that the host sets (PressKey, SetAxis; a mouse button is KeyCode.Mouse0 + button).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -17,11 +17,10 @@ namespace UnityEngine
 
         // pressed for the next frame only
         public static void PressKey(KeyCode key) => keys.Add(key);
-        public static void PressMouseButton(int button) => keys.Add(KeyCode.Mouse0 + button);
         public static void SetAxis(string axisName, float value) => axes[axisName] = value;
 
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
-        public static bool GetMouseButtonDown(int button) => keys.Contains(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static float GetAxis(string axisName) => axes.GetValueOrDefault(axisName);
 
         internal static void endFrame() => keys.Clear();

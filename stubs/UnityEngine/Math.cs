@@ -1,15 +1,8 @@
-// Stand-in for UnityEngine's math types: vectors, quaternions, Mathf, Random, Color, Gradient, Ray, Bounds.
+// Stand-in for UnityEngine's math types: Vector3, Vector4, Quaternion, Mathf, Random, Color, Gradient, Ray, Bounds.
 using System;
 
 namespace UnityEngine
 {
-    public struct Vector2
-    {
-        public float x, y;
-        public Vector2(float x, float y) { this.x = x; this.y = y; }
-        public float magnitude => MathF.Sqrt(x * x + y * y);
-    }
-
     public struct Vector3
     {
         public float x, y, z;

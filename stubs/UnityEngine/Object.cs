@@ -76,7 +76,6 @@ namespace UnityEngine
             }
             var t = g.t = (Transform)map[s.t];
             t.ch = new List<Transform>();
-            t.p = null;
             foreach (var ch in s.t.ch)
             {
                 var cg = cloneTree(ch.gameObject, map);
@@ -166,7 +165,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                if (comps.FirstOrDefault(r.type.IsInstanceOfType) == null) AddComponent(r.type);
+                if (!comps.Any(r.type.IsInstanceOfType)) AddComponent(r.type);
             var c = (Component)Activator.CreateInstance(type);
             c.go = this;
             comps.Add(c);

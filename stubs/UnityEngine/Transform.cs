@@ -9,10 +9,9 @@ namespace UnityEngine
         internal List<Transform> ch = new List<Transform>();
         Vector3 lp, ls = Vector3.one;
         Quaternion lr = Quaternion.identity;
-        // Unity gives back the euler angles last set while the rotation is unchanged
+        // Unity gives back the euler angles last set while the rotation is unchanged (an unset hint holds no rotation)
         Vector3 hintW, hintL;
         Quaternion hintWQ, hintLQ;
-        bool hasW, hasL;
 
         public Transform parent { get => p; set => SetParent(value); }
         public int childCount => ch.Count;
@@ -39,21 +38,21 @@ namespace UnityEngine
 
         public Vector3 eulerAngles
         {
-            get => hasW && same(hintWQ, rotation) ? hintW : rotation.eulerAngles;
+            get => same(hintWQ, rotation) ? hintW : rotation.eulerAngles;
             set
             {
                 rotation = Quaternion.Euler(value);
-                (hintW, hintWQ, hasW) = (value, rotation, true);
+                (hintW, hintWQ) = (value, rotation);
             }
         }
 
         public Vector3 localEulerAngles
         {
-            get => hasL && same(hintLQ, lr) ? hintL : lr.eulerAngles;
+            get => same(hintLQ, lr) ? hintL : lr.eulerAngles;
             set
             {
                 lr = Quaternion.Euler(value);
-                (hintL, hintLQ, hasL) = (value, lr, true);
+                (hintL, hintLQ) = (value, lr);
             }
         }
 
@@ -100,16 +99,6 @@ namespace UnityEngine
             EngineHost.wake(gameObject.tree(true));
         }
 
-        // a child by name, or a path of names separated by '/'
-        public Transform Find(string n)
-        {
-            Transform t = this;
-            foreach (var part in n.Split('/'))
-            {
-                t = t.ch.Find(c => c.name == part);
-                if (t == null) break;
-            }
-            return t;
-        }
+        public Transform Find(string n) => ch.Find(c => c.name == n);
     }
 }
