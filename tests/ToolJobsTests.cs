@@ -188,9 +188,10 @@ public unsafe class ToolJobsTests
         Plat(w, new(a), new(c));
         Assert.Equal(c->getHandleToSelf(), a->data.platform.next);
 
-        // the new prop takes the freed slots; the old handles stay dead
-        Prop* n = Tests.make(w, P.Reducer);
-        Assert.Equal(ph.index, n->slabHeader.index);
+        // a placed prop takes the freed slots; the old handles stay dead
+        Do(w, new PlacePropData { propPrototypeId = P.Reducer, position = new Vec3f(1, 2, 3) });
+        Prop* n = w.props.slabs.get(ph.index);
+        Assert.True(n->slabHeader.allocated && n->prototypeId == P.Reducer && n->position.Equals(new Vec3f(1, 2, 3)));
         Assert.True(w.tryGet(ph) == null && w.tryGet(nh) == null && w.tryGet(ch) == null);
         Do(w, new DeletePropData { prop = new() { handle = ph } });
         Link(w, Tests.pt(w, s, 0), Tests.pt(w, n, 0));
