@@ -26,6 +26,7 @@ public unsafe class Client : NetworkManager
 
     public override void update(World world, InputActionManager inputActionManager)
     {
+        writePlayer(world, SystemHolder.instance.playerId, localPlayer());
         if (connection == null || connection.closed)
             return;
 

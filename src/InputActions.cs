@@ -127,6 +127,7 @@ public unsafe class InputActionManager
                 if (p == null) return;
                 p->data.itemMaker.recipeIndex = a.selectRecipe.newRecipeIndex;
                 p->data.itemMaker.progress = 0;
+                p->data.itemMaker.storedCount = 0;
                 break;
             }
             case InputActionType.MoveProp:

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 // Picks up a movable prop and places it elsewhere, showing a hologram of it meanwhile.
@@ -55,7 +56,14 @@ public class MoveObjectInteraction : InteractionMode
         }
 
         Prop* pickedProp = world.tryGet(picked);
+        // the carried prop is no surface for itself
+        PropBehaviour pickedBody = SystemHolder.instance.syncer.propSyncer.tryGet(picked);
+        Collider[] own = pickedBody == null ? new Collider[0] : pickedBody.GetComponentsInChildren<Collider>().Where(c => c.enabled).ToArray();
+        foreach (var collider in own)
+            collider.enabled = false;
         var info = Utils.GetAttachSurfaceAtCursor(ray.origin, ray.direction, interactionRange, LayerMask.GetMask("Default", "Floor", "Furniture"));
+        foreach (var collider in own)
+            collider.enabled = true;
         hologram.SetActive(info.valid);
         if (info.valid)
         {

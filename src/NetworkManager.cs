@@ -114,6 +114,10 @@ public class SingleplayerNetworkManager : NetworkManager
 {
     public override void update(World world, InputActionManager inputActionManager)
     {
+        // single player: nobody else is in the world
+        for (int i = 0; i < PlayerSlots.COUNT; ++i)
+            if (world.data.players.get(i).id != SystemHolder.instance.playerId)
+                world.data.players.set(i, default);
         writePlayer(world, SystemHolder.instance.playerId, localPlayer());
     }
 }

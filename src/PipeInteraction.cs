@@ -43,6 +43,7 @@ public partial class PipeInteraction : InteractionMode
 
         SUtil.DebugAssert(pipeHologramPrefab != null);
         temporaryPipeBody = Instantiate(pipeHologramPrefab).GetComponent<FakePipeBody>();
+        temporaryPipeBody.invalidate();
         buildingFromHandle = null;
     }
 

@@ -49,8 +49,11 @@ public class SystemHolder : MonoBehaviour
         }
         catch { }
 
-        if (settings.TryGetValue("serverAddress", out object address))
-            serverAddress = (string) address;
+        try
+        {
+            serverAddress = (string) settings["serverAddress"];
+        }
+        catch { }
     }
 
     private void saveSettings()

@@ -29,6 +29,10 @@ public class SceneJobsTests
         Assert.DoesNotContain("GreenSlate-item", s);
         Game.Start(p);
         Assert.Contains("\nPlayer (0.00, 1.00, 0.00)", T(m));
+        // a client that could not connect still saves where the player stands
+        File.WriteAllText(p + "/PipeGame/settings.json", "{\"serverAddress\": \"127.0.0.1\"}");
+        Game.Start(p);
+        Assert.Contains("\nPlayer (0.00, 1.00, 0.92)", T("frames 1; key J; frames 1; axis Vertical 1; frames 12; axis Vertical 0; key Y; frames 1; " + m));
     }
 
     [Fact]
@@ -39,9 +43,10 @@ public class SceneJobsTests
         File.WriteAllText(p + "/PipeGame/settings.json", "{\"serverAddress\": \"127.0.0.1\"}");
         var host = Task.Run(() => Game.Run("run_game", "key H; " + string.Concat(Enumerable.Repeat("frames 30; scene OtherPlayer; ", 16))));
         Thread.Sleep(1500);
-        string c = Game.Run("run_game", "frames 60; key J; frames 60; aim 3 0.5 -4; frames 1; click 0; frames 60; ui; scene", p).output;
+        string c = Game.Run("run_game", "frames 60; key J; frames 60; aim 3 0.5 -4; frames 1; click 0; frames 60; ui; scene; key L; frames 2; scene", p).output;
         Assert.Contains("item-name: Green Slate", c);
         Assert.Contains("OtherPlayer(Clone) (0.00, 1.00, 0.00)", c);
+        Assert.Single(Regex.Matches(c, @"OtherPlayer\(Clone\) \("));
         Assert.Contains("LiveList/OtherPlayer(Clone)", (await host).output);
     }
 
@@ -60,8 +65,10 @@ public class SceneJobsTests
         Assert.Contains("item-count: 1", u);
         Assert.Contains("LMB: Insert Green Slate", u);
         var pm = Object.FindObjectOfType<PipeMakerBehaviour>().tryGetProp();
+        pm->data.itemMaker.storedCount = 2;
         Click("3.4 0.2 0.7");
         Assert.Equal(3, pm->data.itemMaker.recipeIndex);
+        Assert.Equal(0, pm->data.itemMaker.storedCount);
         Assert.Contains("Recipe3/Selected", T("frames 12; scene Selected"));
         pm->data.itemMaker.storedCount = 2;
         u = Click("3.4 0.5 1");
@@ -170,7 +177,6 @@ public class SceneJobsTests
         sp.Generate();
         var rm = g.AddComponent<RandomMeshOnStart>();
         rm.meshOptions = new[] { on };
-        rm.Generate();
         T("frames 1");
         Assert.Equal(4, sp.transform.childCount);
         Assert.Same(on, f.mesh);

@@ -15,10 +15,13 @@ public class StartTests
         Assert.Contains("LiveList/CollectableItem(Clone) (3.00, 0.00, -4.00)", s);
         Assert.Contains("LiveList/Reducer(Clone) (-4.00, 0.00, -1.00)", s);
         Assert.DoesNotContain("GreenSlate", s);
+        Assert.DoesNotContain("PipeHologram(Clone)/Mesh", s);
         Game.Start(p);
         Assert.Equal(id, SystemHolder.instance.playerId.ToString());
         Assert.Contains(id, File.ReadAllText(f));
         Assert.Contains("\"h\"", File.ReadAllText(f));
+        File.WriteAllText(f, "{\"playerId\": \"" + id + "\", \"serverAddress\": 5}");
+        Assert.Contains("player id: " + id, Game.Run("run_game", "frames 1", p).output);
     }
 
     [Fact]

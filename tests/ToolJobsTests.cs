@@ -108,6 +108,10 @@ public unsafe class ToolJobsTests
         Assert.Contains("LMB: pick up Reducer", Aim("-4 0.5 -1", 0));
         Assert.Contains("LMB: place", Aim("-2 0 -2", 0));
         Assert.Contains("Reducer(Clone) (-2.00, 0.00, -2.00)", Game.Type("scene Reducer"));
+        // carried and aimed at itself, it goes onto the floor behind it
+        Aim("-2 0.5 -2", 0);
+        Assert.Contains("LMB: place", Aim("-2 0.5 -2", 0));
+        Assert.Matches(@"Reducer\(Clone\) \(-2\.\d\d, 0\.00, -2\.\d\d\)", Game.Type("scene Reducer"));
     }
 
     [Fact]
