@@ -1,6 +1,6 @@
 /*
- * Each state change builds a fresh DOTween sequence and plays it; subclasses override the Build
- * methods to fill it, and the base versions only log.
+ * Each state change kills the last DOTween sequence, builds a fresh one and plays it; subclasses
+ * override the Build methods to fill it, and the base versions only log.
  */
 using DG.Tweening;
 using UnityEngine;
@@ -12,12 +12,14 @@ public class BaseSequenceIndicator : BaseIndicator
     override protected void SetStateOn()
     {
         // Build must run before playing because it assigns the field that PlayForward uses.
+        sequence?.Kill();
         BuildToSequence();
         sequence.PlayForward();
     }
 
     override protected void SetStateOff()
     {
+        sequence?.Kill();
         BuildFromSequence();
         sequence.PlayForward();
     }

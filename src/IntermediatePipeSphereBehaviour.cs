@@ -11,6 +11,7 @@ public class IntermediatePipeSphereBehaviour : PropBehaviour {
 			return;
 		}
 		var p = this.tryGetProp();
+		if (p == null) return;
 
 		var node = SystemHolder.instance.world.get(p->getNode(0));
 		if (node == null) return;

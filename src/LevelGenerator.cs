@@ -38,7 +38,7 @@ public class LevelGenerator : MonoBehaviour
         {
             for (int x = 0; x < system.width; ++x)
             {
-                int orientation = rng.Next(0, 3);
+                int orientation = rng.Next(0, 4);
                 var rotation = Quaternion.Euler(0, orientation * 90, 0);
                 var chunk = Instantiate(chunkPrefabs[rng.Next(chunkPrefabs.Count)], new Vector3(y, 0, x) * chunkSize, rotation, transform);
                 chunk.gameObject.name = "chunk_" + x.ToString() + "_" + y.ToString();

@@ -65,13 +65,16 @@ public class ObjectPlacerInteraction : InteractionMode
         {
             propPrototypeId = GetNextPrototypeId();
             ChangeModeText(propPrototypeId.ToString());
+            if (hologram != null)
+                UnityEngine.Object.Destroy(hologram.gameObject);
+            hologram = null;
         }
 
         DoPlacementHologram();
 
         Utils.PlacementInfo placementInfo = Utils.GetAttachSurfaceAtCursor(interactorTransform.position, interactorTransform.forward, maxPlacementDistance, layersToCheck);
 
-        if (Input.GetMouseButtonDown(0) && placementInfo.valid)
+        if (Input.GetMouseButtonDown(0) && placementInfo.valid && hologram.gameObject.activeSelf)
         {
             SystemHolder.instance.inputActionManager.add(new PlacePropData()
             { 

@@ -168,7 +168,7 @@ public class SystemHolder : MonoBehaviour
             System.IO.File.WriteAllBytes(saveFilePath, world.save());
         }
 
-        if (InputFixed.GetKeyDown(KeyCode.U))
+        if (InputFixed.GetKeyDown(KeyCode.U) && System.IO.File.Exists(saveFilePath))
         {
             Debug.Log("Loading save file");
             byte[] input = System.IO.File.ReadAllBytes(saveFilePath);

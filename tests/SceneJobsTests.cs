@@ -19,6 +19,7 @@ public class SceneJobsTests
     public void SaveLoad()
     {
         string p = Directory.CreateTempSubdirectory().FullName, m = "axis Vertical 1; frames 30; axis Vertical 0; key U; frames 2; ui; scene";
+        Assert.Equal(0, Game.Run("run_game", "key U; frames 2", p).code); // no save yet: nothing to load
         Game.Start(p);
         T("frames 2; key Y; frames 1");
         Click("3 0.5 -4");
@@ -170,6 +171,15 @@ public class SceneJobsTests
         b.SetState(false);
         Assert.Same(off, f.mesh);
         Assert.False(item.activeSelf);
+        var q = new GameObject("q").AddComponent<BaseSequenceIndicator>();
+        q.SetState(true);
+        q.SetState(false);
+        TextWriter log = new StringWriter(), stdout = System.Console.Out;
+        System.Console.SetOut(log);
+        T("frames 1");
+        System.Console.SetOut(stdout);
+        Assert.Contains("q playing its FromSequence", log.ToString());
+        Assert.DoesNotContain("ToSequence", log.ToString());
 
         var sp = new GameObject("s").AddComponent<PrefabSpawner>();
         (sp.prefabs, sp.quantityOfEach) = (new[] { item, g }, 2);
