@@ -21,7 +21,7 @@ public enum InputActionType
 }
 
 // Tagged union; travels as raw bytes in network packets.
-[StructLayout(LayoutKind.Explicit, Size = 36)]
+[StructLayout(LayoutKind.Explicit, Size = ClientToServerPacket.ACTION_SIZE)]
 public struct InputAction
 {
     [FieldOffset(0)] public InputActionType type;
@@ -44,7 +44,7 @@ public unsafe class InputActionManager
     public List<InputAction> inputActions = new List<InputAction>();
 
     // Size is a minimum: a larger member would grow the struct past what packets hold.
-    static InputActionManager() { SUtil.ReleaseAssertEqual(sizeof(InputAction), 36); }
+    static InputActionManager() { SUtil.ReleaseAssertEqual(sizeof(InputAction), ClientToServerPacket.ACTION_SIZE); }
 
     static readonly System.Type[] types = {
         typeof(CollectCollectableData), typeof(SetPropUpgradeSlotData), typeof(DisintegrateData), typeof(PlacePropData),

@@ -23,7 +23,7 @@ public class JunkObjectBehavior : PropBehaviour, IDisintegrate {
     }
 
     public bool CanBeDisintegrated(InteractionMode interactionMode) {
-        return neededItem == 0 || SystemHolder.instance.world.data.inventory.getCount(neededItem) > 0;
+        return neededItem == InventoryItemPrototypeId.None || SystemHolder.instance.world.data.inventory.getCount(neededItem) > 0;
     }
 
     public InventoryItemPrototypeId GetCost(InteractionMode interactionMode) {

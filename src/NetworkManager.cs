@@ -31,7 +31,7 @@ public abstract class NetworkManager
     public static void writePlayer(World world, NetUid id, PlayerData data)
     {
         int slot = -1;
-        for (int i = 0; i < 32; ++i)
+        for (int i = 0; i < PlayerSlots.COUNT; ++i)
         {
             NetUid slotId = world.data.players.get(i).id;
             if (slotId == id) { slot = i; break; }

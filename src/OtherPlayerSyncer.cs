@@ -4,7 +4,7 @@ using UnityEngine;
 public class OtherPlayerSyncer
 {
     readonly World world;
-    readonly GameObject[] others = new GameObject[32];
+    readonly GameObject[] others = new GameObject[PlayerSlots.COUNT];
 
     public OtherPlayerSyncer(World world)
     {

@@ -93,7 +93,7 @@ public static unsafe class PropLogic
                 NodeKind kind = PropPrototypes.instance[prop->prototypeId].nodes[node->indexInOwner].kind;
                 bool emit = kind == NodeKind.Source || kind == NodeKind.MachineOutput && world.get(prop->getNode(0))->satisfied;
                 var passed = FluidPrototypeId.None;
-                for (int i = 0; i < node->connectionPointCount && kind == NodeKind.PassThrough && passed == 0; ++i)
+                for (int i = 0; i < node->connectionPointCount && kind == NodeKind.PassThrough && passed == FluidPrototypeId.None; ++i)
                     passed = world.get(node->getConnectionPoint(i))->currentItemType;
 
                 int inputs = 0, fed = 0;
@@ -111,7 +111,7 @@ public static unsafe class PropLogic
                         if (prop->prototypeId == PropPrototypeId.PipeMaker) // its input follows the selected recipe
                             proto.staticItemType = RecipePrototypes.recipes[prop->data.itemMaker.recipeIndex].input;
                         inputs++;
-                        fed += proto.staticItemType != 0 && cp->currentItemType == proto.staticItemType ? 1 : 0;
+                        fed += proto.staticItemType != FluidPrototypeId.None && cp->currentItemType == proto.staticItemType ? 1 : 0;
                     }
                 }
                 bool satisfied = inputs > 0 && fed == inputs;

@@ -102,7 +102,7 @@ public class PropSyncer {
 		}
 
 		// otherwise get rid of it
-		if ((prop->position - SystemHolder.instance.playerObject.transform.position).sqrMagnitude > 10000.0f) {
+		if ((prop->position - SystemHolder.instance.playerObject.transform.position).sqrMagnitude > SystemSync.FADEOUT_DISTANCE * SystemSync.FADEOUT_DISTANCE) {
 			return false;
 		}
 
@@ -139,7 +139,7 @@ public class PropSyncer {
 			}
 			
 			var dist = (prop->position - SystemHolder.instance.playerObject.transform.position).sqrMagnitude;
-			if (dist > 90f * 90f) {
+			if (dist > SystemSync.FADEIN_DISTANCE * SystemSync.FADEIN_DISTANCE) {
 				continue;
 			}
 

@@ -174,7 +174,7 @@ public class SystemHolder : MonoBehaviour
             byte[] input = System.IO.File.ReadAllBytes(saveFilePath);
             world.load(input);
 
-            for (int i = 0; i < 32; ++i)
+            for (int i = 0; i < PlayerSlots.COUNT; ++i)
             {
                 PlayerData data = world.data.players.get(i);
                 if (data.id == playerId)
