@@ -42,7 +42,7 @@ public partial class PipeInteraction
         {
             to = end.transform.position;
         }
-        else if (Physics.Raycast(new Ray(mainCamera.transform.position, mainCamera.transform.forward), out RaycastHit hit, interactionRange, (int)layersToCheck))
+        else if (Physics.Raycast(new Ray(mainCamera.transform.position, mainCamera.transform.forward), out RaycastHit hit, interactionRange, layersToCheck))
         {
             var provider = hit.collider.GetComponent<PlacementTargetProvider>();
             if (provider == null && hit.collider.transform.parent != null)

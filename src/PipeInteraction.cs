@@ -60,14 +60,12 @@ public partial class PipeInteraction : InteractionMode
         temporaryPipeBody.refreshMesh();
     }
 
-    private bool PipePathIsClear(Transform[] froms, Vector3 startIn, Vector3 end)
+    private bool PipePathIsClear(Transform[] froms, Vector3 start, Vector3 end)
     {
-        Vector3 startOff = startIn;
-
         //0.51f is to make the sphere cast not hit the pipes it starts on
-        float length = (startOff - end).magnitude - 0.51f;
-        Vector3 direction = (end - startOff).normalized;
-        foreach (var hit in Physics.SphereCastAll(startOff + direction * 0.51f, 0.125f, direction, length, (int)pipesCannotIntersectWith))
+        float length = (start - end).magnitude - 0.51f;
+        Vector3 direction = (end - start).normalized;
+        foreach (var hit in Physics.SphereCastAll(start + direction * 0.51f, 0.125f, direction, length, pipesCannotIntersectWith))
         {
             if (hit.transform.parent == temporaryPipeBody.transform)
                 continue;
@@ -101,7 +99,7 @@ public partial class PipeInteraction : InteractionMode
 
     private ConnectionPointBody CheckPipeEndUnderCursor()
     {
-        if (Physics.Raycast(new Ray(mainCamera.transform.position, mainCamera.transform.forward), out RaycastHit hit, 5000f, (int)pipeEndLayer))
+        if (Physics.Raycast(new Ray(mainCamera.transform.position, mainCamera.transform.forward), out RaycastHit hit, 5000f, pipeEndLayer))
         {
             var hitConnectionPoint = hit.collider.GetComponent<ConnectionInteractionCollider>();
             if (hitConnectionPoint == null)

@@ -21,9 +21,7 @@ public class PlatformBehaviour : PropBehaviour {
     }
 
     unsafe Prop* tryGetPlatform(PropHandle handle) {
-        var p = SystemHolder.instance.world.tryGet(handle, PropPrototypeId.Platform);
-
-        return p;
+        return SystemHolder.instance.world.tryGet(handle, PropPrototypeId.Platform);
     }
 
     public unsafe override void resetVisualisation() {

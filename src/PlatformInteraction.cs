@@ -217,10 +217,8 @@ public class PlatformInteraction : InteractionMode
 
     static Vector3 calculateOffsetPosition(Utils.PlacementInfo attachSurface)
     {
-        float offset = 0.0f;
-
         float normalAlignment = Mathf.Abs(attachSurface.normal.y);
-        offset = Mathf.Lerp(1.0f, 0.1f, normalAlignment);
+        float offset = Mathf.Lerp(1.0f, 0.1f, normalAlignment);
 
         return attachSurface.position + (attachSurface.normal * offset);
     }

@@ -71,7 +71,7 @@ public class PropSyncer {
 		}
 
 		public override int GetHashCode() {
-			return HashCode.Combine((int)id, position, eulerRotation);
+			return HashCode.Combine(id, position, eulerRotation);
 		}
 	}
 

@@ -125,7 +125,7 @@ public class SystemHolder : MonoBehaviour
         else
             throw new Exception("bad args");
 
-        Debug.Log("EXIT SUCCESS"); ;
+        Debug.Log("EXIT SUCCESS");
         NativeFuncs.TerminateProcess(NativeFuncs.GetCurrentProcess(), 0);
     }
 
