@@ -14,7 +14,7 @@ public class InteractionModeSelector : MonoBehaviour
     private ToolbarElement toolbar;
     private bool lastPlatforms = true;
     private bool lastPipes;
-    private bool lastmachineMoving;
+    private bool lastMachineMoving;
     private bool lastDisintegrationTool;
 
     void Awake()
@@ -152,7 +152,7 @@ public class InteractionModeSelector : MonoBehaviour
             lastPipes = world.data.researchData.pipes;
         }
 
-        if (world.data.researchData.machineMoving != lastmachineMoving)
+        if (world.data.researchData.machineMoving != lastMachineMoving)
         {
             foreach (InteractionMode mode in allModes)
             {
@@ -165,7 +165,7 @@ public class InteractionModeSelector : MonoBehaviour
                     }
                 }
             }
-            lastmachineMoving = world.data.researchData.machineMoving;
+            lastMachineMoving = world.data.researchData.machineMoving;
         }
 
         if (world.data.researchData.disintegrationTool != lastDisintegrationTool)

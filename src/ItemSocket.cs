@@ -78,8 +78,8 @@ public class ItemSocket : MachinePart, IInteractable, IGetHighlighted
     {
         unsafe
         {
-            bool old = SystemHolder.instance.world.get(owner.GetComponent<PropBehaviour>().propHandle)->getUpgraded(upgradeIndex);
-            filledIndicator.SetState(old);
+            bool filled = SystemHolder.instance.world.get(owner.GetComponent<PropBehaviour>().propHandle)->getUpgraded(upgradeIndex);
+            filledIndicator.SetState(filled);
         }
     }
 }

@@ -67,8 +67,8 @@ public class SystemSync
                 }
                 case PropPrototypeId.CollectableItem:
                 {
-                    CollectableItemBehavior call = item.GetComponent<CollectableItemBehavior>();
-                    prop->data.collectable.givenItem = (byte) call.givenItem;
+                    CollectableItemBehavior collectable = item.GetComponent<CollectableItemBehavior>();
+                    prop->data.collectable.givenItem = (byte) collectable.givenItem;
                     break;
                 }
                 case PropPrototypeId.JunkObject:
