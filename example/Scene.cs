@@ -67,7 +67,7 @@ public static class ExampleScene
         level.chunkPrefabs = new List<GameObject> { chunk };
         level.doorPrefab = door;
 
-        // one prop of each kind the jobs need, on a square ring around the player, facing it (4 slots a side, clockwise from the
+        // one prop of each kind the tools need, on a square ring around the player, facing it (4 slots a side, clockwise from the
         // front-left; inputs are on a prop's -x side, outputs on its +x side, so outputs face the next slot)
         Prop(0, PropPrototypeId.ResearchNodeUnlockPipes, "ResearchPipes");
         Prop(1, PropPrototypeId.ResearchNodeUnlockPlatforms, "ResearchPlatforms");

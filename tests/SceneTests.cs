@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 using I = InventoryItemPrototypeId;
 
-public class SceneJobsTests
+public class SceneTests
 {
     static string T(string c) => Game.Type(c);
     static string Click(string at) => T($"aim {at}; frames 1; click 0; frames 3; ui");

@@ -5,7 +5,7 @@ using P = PropPrototypeId;
 using F = FluidPrototypeId;
 using I = InventoryItemPrototypeId;
 
-public unsafe class ToolJobsTests
+public unsafe class ToolTests
 {
     // starts the scene, sets a research flag and picks the tool it adds (toolbar key 2)
     static void Tool(System.Action<World> unlock)
